@@ -119,4 +119,255 @@ public class GameTests
         Assert.DoesNotContain("sound", Frame(KeyCode.RightArrow));
         Assert.Equal(-6, Ball.transform.position.z);
     }
+
+    [Fact]
+    public void PackagesSpawnBehindTheBallInALaneWithACaptionAndGoSeventyAhead()
+    {
+        Play();
+        Example.Wait(2.6f);
+        var package = Object.FindObjectOfType<Package>();
+        Assert.InRange(package.transform.position.x, -30f, -29.5f);
+        Assert.Contains(package.transform.position.z, new[] { -6f, 0, 6 });
+        Assert.StartsWith("lang_", package.transform.Find("Box").Find("Caption").GetComponent<Renderer>().material.name);
+        Assert.Equal(9.9f, GameManager.Current.DistanceBetweenPackages, 3);
+
+        package.transform.position = new Vector3(69, 0, 6);
+        Engine.Frame();
+        Assert.True(package);
+        package.transform.position = new Vector3(71, 0, 6);
+        Engine.Frame();
+        Assert.False(package);
+    }
+
+    [Fact]
+    public void TheBallTakesOnlyAFreeGreenPackageThatReachesIt()
+    {
+        Play();
+        NewPackage(Ball.transform.position).color = Color.red;
+        Engine.Frame();
+        Assert.Same(Ball, GameManager.ControlledObject);
+        Object.FindObjectOfType<Package>().transform.position = new Vector3(-50, 0, 6);
+
+        Color ballColor = Ball.GetComponent<BallController>().color;
+        var package = Take();
+        Assert.NotNull(package);
+        Assert.False(Ball.activeSelf);
+        Assert.Equal(ballColor, package.color);
+        Transform box = package.transform.Find("Box");
+        Assert.Same(GameManager.Current.Colors[ballColor], box.GetComponent<Renderer>().material);
+        Assert.Same(box, Object.FindObjectOfType<CameraFollow>().followTarget);
+        Assert.Equal(Package.BaseSpeed, GameManager.BaseSpeed);
+
+        // The world moves at the package's speed: none comes from behind.
+        Example.Wait(5);
+        Assert.Equal(2, Object.FindObjectsOfType<Package>().Length);
+    }
+
+    [Fact]
+    public void TheBoxJumpsBetweenLanesWithSparksAndReleasesTheBallOnlyBetweenJumps()
+    {
+        Play();
+        Frame(KeyCode.LeftArrow);
+        var package = Take();
+        var jumper = package.GetComponent<Jumper>();
+        Frame(KeyCode.RightArrow);
+        Assert.True(jumper.IsJumping);
+        Frame(KeyCode.Space);
+        Assert.Same(package.gameObject, GameManager.ControlledObject);
+
+        Example.Wait(0.5f);
+        Assert.False(jumper.IsJumping);
+        Assert.Equal(0, package.transform.position.z, 3);
+        Assert.Equal(Vector3.zero, package.transform.Find("Box").localPosition);
+        var sparks = Object.FindObjectOfType<Sparks>();
+        Assert.Equal(package.color, sparks.GetComponent<ParticleSystem>().main.startColor);
+
+        Frame(KeyCode.A);
+        Example.Wait(0.5f);
+        Assert.Equal(6, package.transform.position.z, 3);
+        Frame(KeyCode.LeftArrow);
+        Assert.False(jumper.IsJumping);
+
+        Example.Wait(3);
+        Assert.False(sparks);
+        float x = package.transform.position.x;
+        Frame(KeyCode.Space);
+        Assert.Same(Ball, GameManager.ControlledObject);
+        Assert.True(Ball.activeSelf);
+        Assert.Equal(-1, Ball.GetComponent<BallController>().lane);
+        Assert.Equal(x, Ball.transform.position.x);
+        Assert.Contains(Ball.GetComponent<BallController>().color, BallColors);
+    }
+
+    [Fact]
+    public void ABoxOfTheLanesColourIsDeployedForAPointAndTheSignGoesAfterExploding()
+    {
+        Play();
+        var package = Take();
+        var sign = Sign();
+        Assert.Equal(2, sign.transform.position.y);
+        Assert.InRange(sign.transform.position.x, 49f, 50f);
+        foreach (var lane in Object.FindObjectsOfType<CheckpointLane>())
+        {
+            Assert.Contains(lane.GetComponent<Renderer>().material.name, new[] { "package_red", "package_yellow", "package_magenta" });
+        }
+
+        MiddleLane(sign).SetColor(package.color);
+        sign.transform.position = new Vector3(package.transform.position.x, 2, 0);
+        Assert.Contains("(sound: deploy)", Printed(() => Engine.Frame()));
+        Assert.False(package);
+        Assert.Equal(1, GameManager.Current.Score);
+        Assert.NotNull(GameObject.Find("digit_1"));
+        Assert.Same(Ball, GameManager.ControlledObject);
+        Assert.True(Ball.activeSelf);
+
+        Assert.False(sign.GetComponent<ParticleSystem>().main.loop);
+        Example.Wait(4.9f);
+        Assert.True(sign);
+        Example.Wait(0.2f);
+        Assert.False(sign);
+    }
+
+    [Fact]
+    public void AMachineOfTheBoxsColourCatchesItAndEndsTheGame()
+    {
+        Play();
+        var package = Take();
+        var machine = NewMachine();
+        Assert.InRange(machine.transform.position.x, 49f, 50f);
+        Assert.Equal(-1, machine.transform.position.y);
+        Assert.Contains(machine.transform.position.z, new[] { -8.2f, -2.2f, 3.8f });
+        Assert.Equal(9.8f, GameManager.Current.MachineDeltaTime, 3);
+        Assert.Contains(RingColor(machine), BallColors);
+
+        package.color = RingColor(machine);
+        PutDetectorAt(machine, package.transform.position);
+        Assert.Contains("(sound: machine)", Printed(() => Engine.Frame()));
+        Assert.Same(Ball, GameManager.ControlledObject);
+        Assert.False(package);
+        Assert.Same(machine.transform, package.transform.parent);
+
+        Example.Wait(1);
+        Assert.False(Ball.activeSelf);
+        Assert.Same(package.transform, Object.FindObjectOfType<CameraFollow>().followTarget);
+        Example.Wait(1);
+        Assert.NotNull(GameObject.Find("EndMenu"));
+    }
+
+    [Fact]
+    public void APackageHittingAnIdleMachinesDetectorIsSnappedThereAndStopped()
+    {
+        Play();
+        var machine = NewMachine();
+        PutDetectorAt(machine, new Vector3(30, 0, 0));
+        var package = NewPackage(new Vector3(30, 0.5f, 0));
+        package.gameObject.AddComponent<Rigidbody>();
+        Assert.Contains("(sound: machine)", Printed(() => Engine.Frame()));
+        Assert.Equal(machine.transform.Find("Detector").position, package.transform.position);
+        Assert.Equal(0, package.Speed);
+    }
+
+    [Fact]
+    public void PauseStopsTimeUntilPOrResumeAndPauseExitQuits()
+    {
+        Play();
+        Example.Wait(3);
+        Transform package = Object.FindObjectOfType<Package>().transform;
+        Frame(KeyCode.P);
+        Assert.True(GameManager.Current.IsGamePaused);
+        Assert.NotNull(GameObject.Find("PauseMenu"));
+        Vector3 stopped = package.position;
+        Example.Wait(1);
+        Assert.Equal(stopped, package.position);
+
+        Frame(KeyCode.P);
+        Assert.False(GameManager.Current.IsGamePaused);
+        Assert.Null(GameObject.Find("PauseMenu"));
+        Example.Wait(1);
+        Assert.NotEqual(stopped, package.position);
+
+        Frame(KeyCode.P);
+        Example.Click("Resume");
+        Assert.False(GameManager.Current.IsGamePaused);
+        Assert.Equal(1, Time.timeScale);
+        Assert.Null(GameObject.Find("PauseMenu"));
+
+        Frame(KeyCode.P);
+        Example.Click("PauseExit");
+        Assert.True(Engine.HasQuit);
+    }
+
+    [Fact]
+    public void ABoxAtALaneOfAnotherColourEndsTheGameOnceAndRestartReloads()
+    {
+        Play();
+        var package = Take();
+        var sign = Sign();
+        MiddleLane(sign).SetColor(BallColors.First(c => c != package.color));
+        GameManager.Current.Score = 2;
+        sign.transform.position = new Vector3(package.transform.position.x, 2, 0);
+        string printed = Printed(() =>
+        {
+            Example.Wait(1);
+            GameManager.Current.EndGame();
+        });
+        Assert.Single(printed.Split('\n'), line => line == "(sound: defeat)");
+        Assert.Equal("Score: 2", GameObject.Find("EndScore").GetComponent<TextMeshProUGUI>().text);
+        Assert.Null(GameObject.Find("ScoreCanvas"));
+        Assert.Equal(2, GameObject.Find("GameManager").GetComponent<AudioSource>().volume);
+        Assert.Same(package.transform, Object.FindObjectOfType<CameraFollow>().followTarget);
+
+        Example.Click("EndExit");
+        Assert.True(Engine.HasQuit);
+        var ended = GameManager.Current;
+        Example.Click("Restart");
+        Engine.Frame();
+        Assert.NotSame(ended, GameManager.Current);
+        Assert.Equal(0, GameManager.Current.Score);
+        Assert.Null(GameObject.Find("EndMenu"));
+        Assert.NotNull(GameObject.Find("ScoreCanvas"));
+    }
+
+    [Fact]
+    public void TheCameraFollowsItsTargetAndTheBeltTheControlledObject()
+    {
+        Play();
+        Frame(KeyCode.LeftArrow);
+        Example.Wait(2);
+        Vector3 camera = GameObject.Find("Camera").transform.position;
+        Assert.Equal(6, camera.z, 2);
+
+        var package = Take();
+        package.transform.position = new Vector3(5, 0, 6);
+        Engine.Frame();
+        Assert.Equal(25, GameObject.Find("Belt").transform.position.x);
+    }
+
+    [Fact]
+    public void SoundsShareOneSourceAndCPlaysTheMachineSound()
+    {
+        Play();
+        var source = GameObject.Find("SFX").GetComponent<AudioSource>();
+        Assert.Contains("(sound: machine)", Frame(KeyCode.C));
+        Assert.Equal("machine", source.clip.name);
+        Frame(KeyCode.LeftArrow);
+        Assert.Equal("move", source.clip.name);
+    }
+
+    [Fact]
+    public void PublicCallsColourTheSkyAndShowTheScore()
+    {
+        Play();
+        GameSkyBox.SetColor(0.5f);
+        Assert.Equal(new Color(0, 1, 1), RenderSettings.skybox.color);
+
+        UIController.current.UpdateScore(7);
+        Assert.Equal("7", GameObject.Find("GameScore").GetComponent<TextMeshProUGUI>().text);
+
+        var numbers = Object.FindObjectOfType<ParticleNumbers>();
+        numbers.SetScore(42);
+        Engine.Frame();
+        Assert.Equal(new[] { "digit_4", "digit_2" }, Engine.Objects.Where(o => o.transform.parent == numbers.transform).Select(o => o.name));
+        Assert.Equal(new Vector3(-0.5f, 0, 0), numbers.Children[1].transform.localPosition);
+    }
 }
