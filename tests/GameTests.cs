@@ -229,6 +229,23 @@ public class GameTests
     }
 
     [Fact]
+    public void GreenPackagesAreClearedAtACheckpointOnlyFarAheadOfTheControlledObject()
+    {
+        Play();
+        var sign = Sign();
+        sign.transform.position = new Vector3(20, 2, 0);
+        var near = NewPackage(new Vector3(20, 0, 0));
+        Engine.Frame();
+        Assert.True(near);
+
+        sign.transform.position = new Vector3(40, 2, 0);
+        var far = NewPackage(new Vector3(40, 0, 0));
+        Assert.Contains("(sound: deploy)", Printed(() => Engine.Frame()));
+        Assert.False(far);
+        Assert.Equal(0, GameManager.Current.Score);
+    }
+
+    [Fact]
     public void AMachineOfTheBoxsColourCatchesItAndEndsTheGame()
     {
         Play();
@@ -252,6 +269,29 @@ public class GameTests
         Assert.Same(package.transform, Object.FindObjectOfType<CameraFollow>().followTarget);
         Example.Wait(1);
         Assert.NotNull(GameObject.Find("EndMenu"));
+    }
+
+    [Fact]
+    public void ABusyMachineTakesNothingAndMachinesGoTwentyBehind()
+    {
+        Play();
+        var machine = NewMachine();
+        PutDetectorAt(machine, new Vector3(30, 0, 0));
+        var first = NewPackage(new Vector3(30, 0, 0));
+        first.color = RingColor(machine);
+        Engine.Frame();
+        Assert.False(first);
+
+        var second = NewPackage(machine.transform.Find("Detector").position);
+        second.color = RingColor(machine);
+        second.gameObject.AddComponent<Rigidbody>();
+        Engine.Frame();
+        Assert.True(second);
+        Assert.Equal(Package.BaseSpeed, second.Speed);
+
+        machine.transform.position = new Vector3(-21, -1, -2.2f);
+        Engine.Frame();
+        Assert.False(machine);
     }
 
     [Fact]
@@ -369,5 +409,21 @@ public class GameTests
         Engine.Frame();
         Assert.Equal(new[] { "digit_4", "digit_2" }, Engine.Objects.Where(o => o.transform.parent == numbers.transform).Select(o => o.name));
         Assert.Equal(new Vector3(-0.5f, 0, 0), numbers.Children[1].transform.localPosition);
+    }
+
+    [Fact]
+    public void PackageAndMachineSpacingStopAtTheirFloors()
+    {
+        Play();
+        var game = GameManager.Current;
+        game.DistanceBetweenPackages = 2.5f;
+        game.DistanceFromLastPackage = 2.5f;
+        game.MachineDeltaTime = 2;
+        game.TimeFromLastMachine = 2;
+        Engine.Frame();
+        Assert.Equal(0, game.DistanceFromLastPackage);
+        Assert.Equal(2.5f, game.DistanceBetweenPackages);
+        Assert.Equal(0, game.TimeFromLastMachine);
+        Assert.Equal(2, game.MachineDeltaTime);
     }
 }
