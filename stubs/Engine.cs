@@ -82,7 +82,8 @@ namespace UnityEngine
             keys = new KeyCode[0];
         }
 
-        private static List<Component> Live() => Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).ToList();
+        /// <summary>The components of the scene's active objects.</summary>
+        internal static List<Component> Live() => Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).ToList();
 
         /// <summary>An exception in a script is printed and the frame goes on.</summary>
         private static void Run(Action action)
