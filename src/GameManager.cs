@@ -187,6 +187,11 @@ public class GameManager : MonoBehaviour
 
     public void TogglePause()
     {
+        // An ended game stays paused behind the end menu; only Restart leaves it.
+        if (UIController.current.endGameCanvas.activeInHierarchy)
+        {
+            return;
+        }
         IsGamePaused = !IsGamePaused;
         // A timeScale of 0 zeroes deltaTime, freezing movement and spawn timers while Update keeps
         // running.

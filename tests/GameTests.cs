@@ -357,6 +357,11 @@ public class GameTests
         Assert.Equal(2, GameObject.Find("GameManager").GetComponent<AudioSource>().volume);
         Assert.Same(package.transform, Object.FindObjectOfType<CameraFollow>().followTarget);
 
+        // P can't resume an ended game.
+        Frame(KeyCode.P);
+        Assert.True(GameManager.Current.IsGamePaused);
+        Assert.Null(GameObject.Find("PauseMenu"));
+
         Example.Click("EndExit");
         Assert.True(Engine.HasQuit);
         var ended = GameManager.Current;
