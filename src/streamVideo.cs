@@ -26,7 +26,6 @@ public class streamVideo : MonoBehaviour
         while (!videoPlayer.isPrepared)
         {
             yield return waitForSeconds;
-            break;
         }
         // White leaves the video texture untinted; the image shows it once assigned.
         rawImage.color = Color.white;
