@@ -26,7 +26,7 @@ public class Package: MonoBehaviour
         // speed stands still; faster ones drift forward.
         Vector3 movement = new Vector3(Speed - GameManager.BaseSpeed, 0, 0);
         transform.position += new Vector3(movement.x, movement.y, movement.z) * Time.deltaTime;
-        // Removed once more than 70 units behind the controlled object; assumes a controlled
+        // Removed once more than 70 units ahead of the controlled object; assumes a controlled
         // object always exists.
         if (GameManager.ControlledObject.transform.position.x - transform.position.x < -70)
         {
