@@ -25,7 +25,7 @@ public class Package: MonoBehaviour
         // Movement is relative to the world speed, so a package at BaseSpeed equal to the world
         // speed stands still; faster ones drift forward.
         Vector3 movement = new Vector3(Speed - GameManager.BaseSpeed, 0, 0);
-        transform.position += new Vector3(movement.x, movement.y, movement.z) * Time.deltaTime;
+        transform.position += movement * Time.deltaTime;
         // Removed once more than 70 units ahead of the controlled object; assumes a controlled
         // object always exists.
         if (GameManager.ControlledObject.transform.position.x - transform.position.x < -70)
